@@ -57,7 +57,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Llamada(nameof(ProgramLogin), pDataIN);
+            Llamada(nameof(ProgramLogin), (object)pDataIN);
             if (pDataIN.Length < 2 || string.IsNullOrEmpty(Convert.ToString(pDataIN[1])))
             {
                 pDataOUT = new object[0];
@@ -78,13 +78,13 @@ namespace AppServer
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Llamada(nameof(AsignaEmpresa), pDataIN);
+            Llamada(nameof(AsignaEmpresa), (object)pDataIN);
             gEmpresa = pDataIN[0];
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Llamada(nameof(EjecutarSQL), pDataIN);
+            Llamada(nameof(EjecutarSQL), (object)pDataIN);
             pDataOUT = new object[] { gEmpresa, pDataIN[0] };
             pStError = "";
             return pDataIN.Length;
@@ -92,7 +92,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Llamada(nameof(Generic), pDataIN);
+            Llamada(nameof(Generic), (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
@@ -107,7 +107,7 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Llamada(nameof(GenerarRMT), pDataIN);
+            Llamada(nameof(GenerarRMT), (object)pDataIN);
             return pDataIN.Length;
         }
 
