@@ -48,9 +48,10 @@ namespace KNmTucacBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call creates a new channel and replaces the old one without closing it. The
-            // contract requires a session, so any earlier login does not carry over to the new
-            // channel.
+            // Each call aborts the old channel and creates a new one. The contract requires a
+            // session, so any earlier login does not carry over to the new channel.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmTucacWCF>(valueA, valueB).Channel;            
         }
 
@@ -76,9 +77,8 @@ namespace KNmTucacBD
             }
             catch (CommunicationException)
             {
-                // A dropped connection or timeout triggers one reconnect, re-login and retry. A
-                // second failure inside this handler is not caught here and reaches the COM caller
-                // unchanged.
+                // A dropped connection triggers one reconnect, re-login and retry. A second failure
+                // inside this handler is not caught here and reaches the COM caller unchanged.
                 InicializaServer();
                 var varResult_2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
@@ -87,15 +87,10 @@ namespace KNmTucacBD
                 else
                     return varResult_2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex2)
             {
-                InicializaServer();
-                var varResult_2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (varResult_2 == null)
-                    return DBNull.Value;
-                else
-                    return varResult_2;
+                // The service may have applied the delta already, so it is not resent.
+                throw new COMException(ex2.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -318,10 +313,10 @@ namespace KNmTucacBD
             catch (FaultException ex)
             { throw new COMException(ex.Message); }
             catch(CommunicationException ex)
-            { p_data_out = 0; p_txtError = ex.Message; return 0; }
+            { p_data_out = 0; p_txtError = ex.Message; return 1; }
             catch (TimeoutException ex2)
             {
-                p_data_out = 0; p_txtError = ex2.Message; return 0;
+                p_data_out = 0; p_txtError = ex2.Message; return 1;
             }
             catch (Exception ex)
             { throw new COMException(ex.Message); }
@@ -578,7 +573,14 @@ namespace KNmTucacBD
                 }
                 else
                 {
-                    ((IClientChannel)com).Close();
+                    // Close can still fail on a timeout or a dropped connection; Abort then
+                    // releases the channel.
+                    try
+                    { ((IClientChannel)com).Close(); }
+                    catch (CommunicationException)
+                    { ((IClientChannel)com).Abort(); }
+                    catch (TimeoutException)
+                    { ((IClientChannel)com).Abort(); }
                 }
             }
         }

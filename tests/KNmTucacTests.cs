@@ -85,6 +85,10 @@ namespace KNmTucacBD.Tests
             Assert.Equal("", lOwner);
             Assert.Equal("", lParams);
             Assert.Contains("clientes", ((string)gServidor.AS_GetProviderNames()).Split(','));
+            // A timed-out AS_ApplyUpdates may have been applied already, so it is not resent.
+            ReiniciarServidor();
+            var lError = Assert.Throws<COMException>(() => gServidor.AS_ApplyUpdates("reenvio", lPaquete, -1, out _, ref lOwner));
+            Assert.EndsWith("por favor ingrese nuevamente", lError.Message);
         }
 
         [Fact]
