@@ -48,8 +48,9 @@ namespace KNmTucacBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call aborts the old channel and creates a new one. The contract requires a
-            // session, so any earlier login does not carry over to the new channel.
+            // Each call creates a new channel and replaces the old one, which it aborts. The
+            // contract requires a session, so any earlier login does not carry over to the new
+            // channel.
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmTucacWCF>(valueA, valueB).Channel;            
@@ -77,8 +78,9 @@ namespace KNmTucacBD
             }
             catch (CommunicationException)
             {
-                // A dropped connection triggers one reconnect, re-login and retry. A second failure
-                // inside this handler is not caught here and reaches the COM caller unchanged.
+                // A dropped connection triggers one reconnect, re-login and retry. A
+                // second failure inside this handler is not caught here and reaches the COM caller
+                // unchanged.
                 InicializaServer();
                 var varResult_2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
