@@ -14,7 +14,7 @@ namespace KNmTucacBD
         /// This must be called first to create the service channel that every other member uses. It
         /// has to be called again with the same values to reconnect.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         /// <summary>
         /// A return value of 1 is treated as a failed login when the session is restored.
         /// </summary>

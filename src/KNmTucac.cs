@@ -20,7 +20,7 @@ namespace KNmTucacBD
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA, g_valueB;
+        string g_servidor, g_puerto;
 
         /// <summary>
         /// Text shown to the user when a call fails on a lost or timed-out connection, appended
@@ -39,21 +39,21 @@ namespace KNmTucacBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror)==1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
             // Each call creates a new channel and replaces the old one, which it aborts. The
             // contract requires a session, so any earlier login does not carry over to the new
             // channel.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<IKNmTucacWCF>(valueA, valueB).Channel;            
+            com = new ServiceWrapper<IKNmTucacWCF>(pStServidor, pStPuerto).Channel;            
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
