@@ -82,12 +82,12 @@ namespace KNmTucacBD
                 // second failure inside this handler is not caught here and reaches the COM caller
                 // unchanged.
                 InicializaServer();
-                var varResult_2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                varResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (varResult_2 == null)
+                if (varResult == null)
                     return DBNull.Value;
                 else
-                    return varResult_2;
+                    return varResult;
             }
             catch (TimeoutException ex2)
             {
@@ -141,16 +141,16 @@ namespace KNmTucacBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var varResult_2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref varParams, ref OwnerData);
+                varResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref varParams, ref OwnerData);
                 Params = "";
-                return varResult_2;
+                return varResult;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var varResult_2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref varParams, ref OwnerData);
+                varResult = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref varParams, ref OwnerData);
                 Params = "";
-                return varResult_2;
+                return varResult;
             }
             catch (Exception ex)
             {
@@ -442,8 +442,7 @@ namespace KNmTucacBD
             try
             {
                 object[] arDataIn = (object[])pDataIN;
-                int l_out = com.GenerarRMT(arDataIn);
-                return l_out;
+                return com.GenerarRMT(arDataIn);
             }
             catch (FaultException ex)
             {
@@ -490,13 +489,13 @@ namespace KNmTucacBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            object[] pA;
-            object[] pB;
+            object[] l_pDataIN;
+            object[] l_pDataOUT;
             try
             {
-                pA = (object[])pDataIN;
-                int res = com.EjecutarSQL(pA, out pB, out pStError);
-                pDataOUT = pB;
+                l_pDataIN = (object[])pDataIN;
+                int res = com.EjecutarSQL(l_pDataIN, out l_pDataOUT, out pStError);
+                pDataOUT = l_pDataOUT;
                 return res;
             }
             catch (FaultException ex)
@@ -509,18 +508,18 @@ namespace KNmTucacBD
                 // reconnecting. The input is cast again because the out values are reassigned on
                 // the retry path.
                 InicializaServer();
-                pA = (object[])pDataIN;
-                var res_2 = com.EjecutarSQL(pA, out pB, out pStError);
-                pDataOUT = pB;
-                return res_2;
+                l_pDataIN = (object[])pDataIN;
+                int res = com.EjecutarSQL(l_pDataIN, out l_pDataOUT, out pStError);
+                pDataOUT = l_pDataOUT;
+                return res;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                pA = (object[])pDataIN;
-                var res_2 = com.EjecutarSQL(pA, out pB, out pStError);
-                pDataOUT = pB;
-                return res_2;
+                l_pDataIN = (object[])pDataIN;
+                int res = com.EjecutarSQL(l_pDataIN, out l_pDataOUT, out pStError);
+                pDataOUT = l_pDataOUT;
+                return res;
             }
             catch (Exception ex)
             {
